@@ -1,0 +1,11 @@
+namespace Cave
+{
+    public static class Program
+    {
+        static void Main()
+        {
+            using (var game = new Cave())
+                game.Run();
+        }
+    }
+}
