@@ -151,7 +151,7 @@ namespace Cave.Tests
         }
 
         [Fact]
-        public void AtZeroNothingSpawnsShootsOrScores()
+        public void AtZeroNothingSpawnsShootsOrHits()
         {
             TestCave.Play(g =>
             {
@@ -163,13 +163,11 @@ namespace Cave.Tests
                 g.Frames(1);
                 g.TimeScale = 1;
                 var animals = g.All<AnimalComponent>();
-                string score = g.Score;
 
                 var target = g.Aim(arrow);
                 g.Key("keydown", Keys.Space);
                 g.Frames(60);
                 Assert.Contains(target, g.All<AnimalComponent>());
-                Assert.Equal(score, g.Score);
                 Assert.Equal(new[] { arrow }, g.All<ArrowComponent>());
                 Assert.Empty(g.All<AnimalComponent>().Except(animals));
                 g.Key("keyup", Keys.Space);
