@@ -123,9 +123,7 @@ namespace Cave.Tests
         {
             TestCave.Play(g =>
             {
-                g.TimeScale = 60;
-                g.Frames(29);
-                g.TimeScale = 1;
+                g.SkipSeconds(29);
                 Assert.Equal("30", g.Timer);
                 Assert.InRange(SecondsToNextSpawn(g), 0.6, 0.6 + Step);
 
@@ -155,13 +153,9 @@ namespace Cave.Tests
         {
             TestCave.Play(g =>
             {
-                g.TimeScale = 60;
-                g.Frames(59);
-                g.TimeScale = 1;
+                g.SkipSeconds(59);
                 var arrow = g.Shoot();
-                g.TimeScale = 60;
-                g.Frames(1);
-                g.TimeScale = 1;
+                g.SkipSeconds(1);
                 var animals = g.All<AnimalComponent>();
 
                 var target = g.Aim(arrow);

@@ -16,14 +16,14 @@ namespace Cave.Tests
     /// <summary>
     /// Runs the real game in Game.Run's loop and hands control to a script between frames; the
     /// script presses keys through xdotool and reads the game's Components. Each update is
-    /// TimeScale / 60 seconds of game time.
+    /// 1/60 s of game time, or 1 s while SkipSeconds runs.
     /// </summary>
     public class TestCave : Cave
     {
         // Games are kept, not disposed: a disposed or finalized game ends the test host.
         private static readonly List<TestCave> played = new List<TestCave>();
 
-        public double TimeScale = 1;
+        private double timeScale = 1;
         public double Seconds;
 
         private readonly SemaphoreSlim scriptTurn = new SemaphoreSlim(0);
@@ -65,7 +65,7 @@ namespace Cave.Tests
 
         protected override void Update(GameTime gameTime)
         {
-            var step = TimeSpan.FromSeconds(TimeScale / 60);
+            var step = TimeSpan.FromSeconds(timeScale / 60);
             Seconds += step.TotalSeconds;
             base.Update(new GameTime(TimeSpan.FromSeconds(Seconds), step));
             if (--framesLeft > 0)
@@ -81,6 +81,13 @@ namespace Cave.Tests
             framesLeft = count;
             gameTurn.Release();
             scriptTurn.Wait();
+        }
+
+        public void SkipSeconds(int seconds)
+        {
+            timeScale = 60;
+            Frames(seconds);
+            timeScale = 1;
         }
 
         /// <summary>Runs frames until the condition holds, failing after a limit.</summary>
