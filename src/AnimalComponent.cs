@@ -119,6 +119,7 @@ namespace Cave
         public void Destroy()
         {
             animalTexture.Stop();
+            animalRender.Dispose();
 
             spriteBatch = null;
             animalTexture = null;

@@ -223,7 +223,7 @@ namespace Cave
                 for (int j = animals.Count - 1; j >= 0; j--)
                 {
                     Matrix animalMatrix =
-                        Matrix.CreateTranslation(animals[j].Position.X + (animals[j].animalRender as Texture2D).Width , animals[j].Position.Y, 0);
+                        Matrix.CreateTranslation(animals[j].Position.X, animals[j].Position.Y, 0);
 
                     Vector2 collisionPoint =
                         CollisionUtility.TexturesCollide(

@@ -28,6 +28,7 @@ namespace Cave
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
             spriteBatch.Draw(image, canvas, source, Color.White);
             spriteBatch.End();
+            spriteBatch.Dispose();
             // Restores the back buffer as the render target so later drawing reaches the screen.
             device.SetRenderTarget(null);
 

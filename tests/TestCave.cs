@@ -130,8 +130,7 @@ namespace Cave.Tests
         }
 
         /// <summary>
-        /// Puts the arrow upright into the middle of an animal's collision copy (one frame width
-        /// right of where the animal is drawn, as Cave places it) that no other animal's copy
+        /// Puts the arrow upright into the middle of an animal as drawn that no other animal
         /// touches; the next frame's collision check meets it. Meanwhile the arrow waits above
         /// the screen.
         /// </summary>
@@ -141,8 +140,8 @@ namespace Cave.Tests
             Until(() =>
             {
                 var animals = All<AnimalComponent>();
-                target = animals.FirstOrDefault(a => a.Position.X + a.animalRender.Width * 1.5f < 850 &&
-                    !animals.Any(b => b != a && CollisionBox(b).Intersects(ArrowBox(a))));
+                target = animals.FirstOrDefault(a => a.Position.X + a.animalRender.Width * 0.5f < 850 &&
+                    !animals.Any(b => b != a && DrawnBox(b).Intersects(ArrowBox(a))));
                 arrow.arrowDirection = Vector2.Zero;
                 arrow.arrowAngle = 0;
                 arrow.arrowPosition = target == null ? new Vector2(450, -1000) : ArrowSpot(target);
@@ -153,7 +152,7 @@ namespace Cave.Tests
 
         private static Vector2 ArrowSpot(AnimalComponent animal)
         {
-            return animal.Position + new Vector2(animal.animalRender.Width * 1.5f, animal.animalRender.Height / 2 + 20);
+            return animal.Position + new Vector2(animal.animalRender.Width * 0.5f, animal.animalRender.Height / 2 + 20);
         }
 
         private static Rectangle ArrowBox(AnimalComponent animal)
@@ -162,9 +161,9 @@ namespace Cave.Tests
             return new Rectangle((int)spot.X - 10, (int)spot.Y - 50, 20, 60);
         }
 
-        private static Rectangle CollisionBox(AnimalComponent animal)
+        private static Rectangle DrawnBox(AnimalComponent animal)
         {
-            return new Rectangle((int)animal.Position.X + animal.animalRender.Width, (int)animal.Position.Y,
+            return new Rectangle((int)animal.Position.X, (int)animal.Position.Y,
                 animal.animalRender.Width, animal.animalRender.Height);
         }
 
