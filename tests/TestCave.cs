@@ -140,7 +140,7 @@ namespace Cave.Tests
             Until(() =>
             {
                 var animals = All<AnimalComponent>();
-                target = animals.FirstOrDefault(a => a.Position.X + a.animalRender.Width * 0.5f < 850 &&
+                target = animals.FirstOrDefault(a => ArrowSpot(a).X < 850 &&
                     !animals.Any(b => b != a && DrawnBox(b).Intersects(ArrowBox(a))));
                 arrow.arrowDirection = Vector2.Zero;
                 arrow.arrowAngle = 0;
