@@ -152,7 +152,7 @@ namespace Cave.Tests
 
         private static Vector2 ArrowSpot(AnimalComponent animal)
         {
-            return animal.Position + new Vector2(animal.animalRender.Width * 0.5f, animal.animalRender.Height / 2 + 20);
+            return animal.Position + new Vector2(animal.rectangle.Width * 0.5f, animal.rectangle.Height / 2 + 20);
         }
 
         private static Rectangle ArrowBox(AnimalComponent animal)
@@ -164,7 +164,7 @@ namespace Cave.Tests
         private static Rectangle DrawnBox(AnimalComponent animal)
         {
             return new Rectangle((int)animal.Position.X, (int)animal.Position.Y,
-                animal.animalRender.Width, animal.animalRender.Height);
+                animal.rectangle.Width, animal.rectangle.Height);
         }
 
         public static T Field<T>(object owner, string name)
