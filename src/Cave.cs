@@ -102,7 +102,7 @@ namespace Cave
 
             timerDisplay = new TextComponent(this, spriteBatch, TextComponent.SMALL_FONT);
             timerDisplay.Initialize();
-            timerDisplay.position = new Vector2((int)(screenWidth / 2), 20);
+            timerDisplay.position = new Vector2(screenWidth / 2, 20);
             timerDisplay.color = Color.White;
             Components.Add(timerDisplay);
 
@@ -207,7 +207,7 @@ namespace Cave
 
             // The timer counts down in UpdateUI; cast to int for display, so 29.9 shows as 29.
             timeLeft -= gameTime.ElapsedGameTime.TotalSeconds;
-            timerDisplay.text = $"{((int)timeLeft)}";
+            timerDisplay.text = $"{(int)timeLeft}";
         }
 
         private void CheckCollisions(GameTime gameTime)

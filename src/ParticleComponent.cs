@@ -171,7 +171,7 @@ namespace Cave
                 // Rotation is the list index in radians, so each particle gets a different angle,
                 // and the angle changes when earlier particles are removed.
                 spriteBatch.Draw(explosionTexture, particle.Position, null, particle.ModColor,
-                    (float)i, explosionOrigin, particle.Scaling, SpriteEffects.None, 1.0f);
+                    i, explosionOrigin, particle.Scaling, SpriteEffects.None, 1.0f);
             }
 
             spriteBatch.End();
