@@ -288,8 +288,7 @@ namespace Cave
 
         private static int CompareAnimalPositions(AnimalComponent animal1, AnimalComponent animal2)
         {
-            float animal1Y = animal1.Position.Y;
-            return animal1Y.CompareTo(animal2.Position.Y);
+            return animal1.Position.Y.CompareTo(animal2.Position.Y);
         }
 
         /// <summary>

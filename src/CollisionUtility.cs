@@ -19,8 +19,7 @@ namespace Cave
         Texture2D image,
         Rectangle source)
         {
-            Rectangle canvas;
-            canvas = new Rectangle(0, 0, source.Width, source.Height);
+            Rectangle canvas = new Rectangle(0, 0, source.Width, source.Height);
             RenderTarget2D newTex = new RenderTarget2D(device, source.Width, source.Height, true, SurfaceFormat.Color, DepthFormat.None);
 
             device.SetRenderTarget(newTex);
@@ -89,9 +88,7 @@ namespace Cave
                     {
                         if (tex1[x1, y1].A > 0 && tex2[x2, y2].A > 0)
                         {
-                            Vector2 screenPos = Vector2.Transform(pos1, mat1);
-                            
-                            return screenPos;
+                            return Vector2.Transform(pos1, mat1);
                         }
                     }
                 }
