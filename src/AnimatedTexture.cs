@@ -11,7 +11,7 @@ namespace Cave
     /// </summary>
     public class AnimatedTexture
     {
-        //Texture through which UpdateFrame draws
+        //Texture through which DrawFrame draws
         private Texture2D myTexture;
 
         //Angle to draw texture - could be animated also
