@@ -62,9 +62,9 @@ namespace Cave
             animalTexture.Load(Game.Content, "images/" + selectAnimal, Frames, FramesPerSec);
 
             // create a copy of animal's animation
-            Rectangle sourceRectangle = new Rectangle(animalTexture.Texture.Width / Frames * 0,
+            Rectangle sourceRectangle = new Rectangle(animalTexture.Width * 0,
                 0, 
-                animalTexture.Texture.Width / Frames, 
+                animalTexture.Width, 
                 animalTexture.Height);
             
             // Only the first frame is copied for pixel collision, so hits are tested against frame
